@@ -1,7 +1,6 @@
 using UnityEngine;
 using Firebase;
 using System;
-using Stores;
 
 /// <summary>
 /// remoteConfig is taken from this same object, so the component is required.

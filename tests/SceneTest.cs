@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The tests share the engine's statics.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts a new engine with empty prefs and no settings, and reads what the stand-ins log.
+/// </summary>
+public abstract class SceneTest
+{
+    readonly StringWriter log = new StringWriter();
+
+    protected SceneTest()
+    {
+        PlayerLoop.Reset();
+        PlayerPrefs.DeleteAll();
+        foreach (var setting in new[] { "NETWORK_REACHABILITY", "MAX_CONSENT_DIALOG_STATE", "MAX_REWARDED_CLOSED_EARLY", "REMOTE_CONFIG_FILE" })
+            Environment.SetEnvironmentVariable(setting, null);
+        Console.SetOut(TextWriter.Synchronized(log));
+    }
+
+    protected int Logged(string line) => Regex.Matches(log.ToString(), "^" + Regex.Escape(line) + "\r?$", RegexOptions.Multiline).Count;
+
+    // Loads the scene and runs it until the ad SDK has started and reported its dialog state.
+    protected static void Start(string consentDialogState = null)
+    {
+        Environment.SetEnvironmentVariable("MAX_CONSENT_DIALOG_STATE", consentDialogState);
+        Scene.Load();
+        PlayerLoop.Run(0.2f);
+    }
+
+    protected static void Tap(params string[] buttons)
+    {
+        foreach (var button in buttons)
+        {
+            Assert.True(Scene.Tap(button), button + " cannot be tapped");
+            PlayerLoop.Run(0.1f);
+        }
+    }
+
+    // Firebase's continuations run on the thread pool.
+    protected static bool Until(Func<bool> condition) => SpinWait.SpinUntil(condition, 5000);
+}
