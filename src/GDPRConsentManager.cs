@@ -245,6 +245,7 @@ public class GDPRConsentManager : Singleton<GDPRConsentManager>
         PlayerPrefs.DeleteKey("hasConsentTaken");
         AdController.Instance.RemoveBannerAd();
 
+        isGDPRApplicable = PlayerPrefs.GetInt("isGDPRApplicable", 0) == 1;
         CheckForGDPR();
     }
 }

@@ -13,7 +13,7 @@ public class URLButton : MonoBehaviour
 
     /// <summary>
     /// Opens the trimmed text of the first child Text as a URL; with no such child a click does
-    /// nothing. The listener is never removed, so re-enabling adds another.
+    /// nothing.
     /// </summary>
     void OnEnable()
     {
@@ -22,5 +22,10 @@ public class URLButton : MonoBehaviour
             Application.OpenURL(thisButton.transform.GetChild(0).GetComponent<Text>().text.Trim());
 
         });
+    }
+
+    private void OnDisable()
+    {
+        thisButton.onClick.RemoveAllListeners();
     }
 }
