@@ -15,7 +15,11 @@ namespace Firebase
 
     public class FirebaseApp
     {
-        public static Task<DependencyStatus> CheckAndFixDependenciesAsync() => Task.Run(() => DependencyStatus.Available);
+        public static Task<DependencyStatus> CheckAndFixDependenciesAsync()
+        {
+            Debug.Log("Firebase CheckAndFixDependenciesAsync");
+            return Task.Run(() => DependencyStatus.Available);
+        }
     }
 }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
@@ -24,7 +25,8 @@ public abstract class SceneTest
         Console.SetOut(TextWriter.Synchronized(log));
     }
 
-    protected int Logged(string line) => Regex.Matches(log.ToString(), "^" + Regex.Escape(line) + "\r?$", RegexOptions.Multiline).Count;
+    // The log lines that start so.
+    protected int Logged(string start) => Regex.Matches(log.ToString(), "^" + Regex.Escape(start), RegexOptions.Multiline).Count;
 
     // Loads the scene and runs it until the ad SDK has started and reported its dialog state.
     protected static void Start(string consentDialogState = null)
@@ -41,6 +43,24 @@ public abstract class SceneTest
             Assert.True(Scene.Tap(button), button + " cannot be tapped");
             PlayerLoop.Run(0.1f);
         }
+    }
+
+    // The consent windows' buttons on screen that can be tapped.
+    protected static string Screen() => string.Join(" ", Scene.OnScreen().Except(new[] { "PrivacyButton", "PrivacyPolicy", "ResetConsent" }));
+
+    protected static GameOverPanelControl EndRun(int earnedMoney)
+    {
+        var panel = UnityEngine.Object.FindObjectsOfType<GameOverPanelControl>(true).Single();
+        panel.gameObject.SetActive(true);
+        panel.earnedMoney = earnedMoney;
+        return panel;
+    }
+
+    protected static void Serve(string json)
+    {
+        var file = Path.GetTempFileName();
+        File.WriteAllText(file, json);
+        Environment.SetEnvironmentVariable("REMOTE_CONFIG_FILE", file);
     }
 
     // Firebase's continuations run on the thread pool.
