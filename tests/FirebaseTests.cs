@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Firebase.RemoteConfig;
 using UnityEngine;
 using Xunit;
@@ -33,10 +34,10 @@ public class FirebaseTests : SceneTest
     }
 
     [Fact]
-    public void AFailedFetchLeavesTheDefaults()
+    public async Task AFailedFetchLeavesTheDefaults()
     {
         Start();
-        Assert.True(FirebaseController.remoteConfig.FetchDataAsync().Wait(5000));
+        await FirebaseController.remoteConfig.FetchDataAsync().WaitAsync(TimeSpan.FromSeconds(5));
         var ads = AdController.Instance;
         Assert.Equal(LastFetchStatus.Failure, FirebaseRemoteConfig.Info.LastFetchStatus);
         Assert.False(ads.FireBaseReady);

@@ -15,6 +15,7 @@ using Xunit;
 public abstract class SceneTest
 {
     readonly StringWriter log = new StringWriter();
+    readonly TextWriter output;
 
     protected SceneTest()
     {
@@ -22,18 +23,26 @@ public abstract class SceneTest
         PlayerPrefs.DeleteAll();
         foreach (var setting in new[] { "NETWORK_REACHABILITY", "MAX_CONSENT_DIALOG_STATE", "MAX_REWARDED_CLOSED_EARLY", "REMOTE_CONFIG_FILE" })
             Environment.SetEnvironmentVariable(setting, null);
-        Console.SetOut(TextWriter.Synchronized(log));
+        output = TextWriter.Synchronized(log);
+        Console.SetOut(output);
     }
 
-    // The log lines that start so.
-    protected int Logged(string start) => Regex.Matches(log.ToString(), "^" + Regex.Escape(start), RegexOptions.Multiline).Count;
+    // The log lines that start so. The synchronized writer locks itself, and background threads write to it.
+    protected int Logged(string start)
+    {
+        lock (output)
+            return Regex.Matches(log.ToString(), "^" + Regex.Escape(start), RegexOptions.Multiline).Count;
+    }
 
-    // Loads the scene and runs it until the ad SDK has started and reported its dialog state.
+    // Loads the scene and runs it until the ad SDK has reported its dialog state and, when online,
+    // Firebase has started its fetch, so that no start of it reaches the next test's scene.
     protected static void Start(string consentDialogState = null)
     {
         Environment.SetEnvironmentVariable("MAX_CONSENT_DIALOG_STATE", consentDialogState);
         Scene.Load();
         PlayerLoop.Run(0.2f);
+        if (Application.internetReachability != NetworkReachability.NotReachable)
+            Assert.True(Until(() => FirebaseController.Instance.isFirebaseInitialized));
     }
 
     protected static void Tap(params string[] buttons)
