@@ -240,8 +240,8 @@ public class AdController : Singleton<AdController>
         return MaxSdkAndroid.IsRewardedAdReady(rewardedAdUnitId);
     }
     /// <summary>
-    /// The rewarded path does not check isPremiumUser. BGMusicActivity is also called on dismiss,
-    /// pairing the two calls.
+    /// The rewarded path does not check isPremiumUser. BGMusicActivity is also called on dismiss or
+    /// a failure to display, pairing the two calls.
     /// </summary>
     public void ShowRewardedVideo()
     {
@@ -376,6 +376,8 @@ public class AdController : Singleton<AdController>
     void RewardedAdFailedToDisplayEvent(string adUnitId, int errorCode)
     {
         LoadRewardedVideo();
+        showingRewardedVideo = false;
+        AudioManager.Instance.BGMusicActivity();
     }
 
     /// <summary>

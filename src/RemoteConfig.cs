@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using Firebase.RemoteConfig;
+using Firebase.Extensions;
 using System.Threading.Tasks;
 using System;
 
@@ -49,7 +50,7 @@ public class RemoteConfig : MonoBehaviour
     public Task FetchDataAsync()
     {
         Task fetchTask = FirebaseRemoteConfig.FetchAsync(DataFetchTimeSpan);
-        return fetchTask.ContinueWith(FetchComplete);
+        return fetchTask.ContinueWithOnMainThread(FetchComplete);
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for Firebase: the app check answers Available (nothing to fix on this machine), and Remote
 // Config is a small working replacement that serves the string values of the JSON file named by the
 // setting REMOTE_CONFIG_FILE; no setting or no file is a failed fetch. Remote Config logs each call.
+// ContinueWithOnMainThread runs its continuation in a frame of the player loop.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +20,23 @@ namespace Firebase
         {
             Debug.Log("Firebase CheckAndFixDependenciesAsync");
             return Task.Run(() => DependencyStatus.Available);
+        }
+    }
+}
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        public static Task ContinueWithOnMainThread(this Task task, Action<Task> continuation)
+        {
+            var done = new TaskCompletionSource();
+            task.ContinueWith(t => PlayerLoop.Post(() =>
+            {
+                continuation(t);
+                done.SetResult();
+            }));
+            return done.Task;
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Threading.Tasks;
 using Firebase.RemoteConfig;
 using UnityEngine;
 using Xunit;
@@ -26,18 +25,25 @@ public class FirebaseTests : SceneTest
     public void AGoodFetchActivatesTheServedValuesAndTheyReachTheAds()
     {
         Serve("{\"int_ad_delay_and\": \"40\", \"int_ad_return_and\": \"0\"}");
+        int readyThread = 0;
+        Action ready = () => readyThread = Environment.CurrentManagedThreadId;
+        FirebaseController.OnFirebaseRemoteConfigServiceReady += ready;
         Start();
         var ads = AdController.Instance;
         Assert.True(Until(() => !ads.int_ad_return));
+        FirebaseController.OnFirebaseRemoteConfigServiceReady -= ready;
+        // On the thread that runs the game, as Unity's objects ask.
+        Assert.Equal(Environment.CurrentManagedThreadId, readyThread);
         Assert.Equal(40, ads.IntrestitialDelay);
         Assert.True(ads.FireBaseReady);
     }
 
     [Fact]
-    public async Task AFailedFetchLeavesTheDefaults()
+    public void AFailedFetchLeavesTheDefaults()
     {
         Start();
-        await FirebaseController.remoteConfig.FetchDataAsync().WaitAsync(TimeSpan.FromSeconds(5));
+        var fetch = FirebaseController.remoteConfig.FetchDataAsync();
+        Assert.True(Until(() => fetch.IsCompleted));
         var ads = AdController.Instance;
         Assert.Equal(LastFetchStatus.Failure, FirebaseRemoteConfig.Info.LastFetchStatus);
         Assert.False(ads.FireBaseReady);

@@ -72,6 +72,12 @@ public abstract class SceneTest
         Environment.SetEnvironmentVariable("REMOTE_CONFIG_FILE", file);
     }
 
-    // Firebase's continuations run on the thread pool.
-    protected static bool Until(Func<bool> condition) => SpinWait.SpinUntil(condition, 5000);
+    // Firebase's work runs on the thread pool and hands its results to the player loop, so frames run
+    // while waiting, paced as the start paces them.
+    protected static bool Until(Func<bool> condition) => SpinWait.SpinUntil(() =>
+    {
+        PlayerLoop.Run(PlayerLoop.FrameTime);
+        Thread.Sleep(10);
+        return condition();
+    }, 5000);
 }
