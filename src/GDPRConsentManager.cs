@@ -46,10 +46,10 @@ public class GDPRConsentManager : Singleton<GDPRConsentManager>
     public void EnablefixConsentAlertWindow()
     {
         // Stored toggles use 0 for allowed and 1 for denied, so a missing key means allowed.
-        var isRAnalyticsConsentAllowed = (PlayerPrefs.GetInt("toggleanalytics", 0) == 0) ? true : false;
-        var isRAdConsentAllowed = (PlayerPrefs.GetInt("toggleads", 0) == 0) ? true : false;
+        var isAnalyticsConsentAllowed = (PlayerPrefs.GetInt("toggleanalytics", 0) == 0) ? true : false;
+        var isAdConsentAllowed = (PlayerPrefs.GetInt("toggleads", 0) == 0) ? true : false;
 
-        if (!isRAnalyticsConsentAllowed || !isRAdConsentAllowed)
+        if (!isAnalyticsConsentAllowed || !isAdConsentAllowed)
         {
             fixConsentAlertWindow.SetActive(true);
             currentActiveWindow = fixConsentAlertWindow;
@@ -103,10 +103,10 @@ public class GDPRConsentManager : Singleton<GDPRConsentManager>
             }
             else
             {
-                var isRAnalyticsConsentAllowed = (PlayerPrefs.GetInt("toggleanalytics", 0) == 0) ? true : false;
-                var isRAdConsentAllowed = (PlayerPrefs.GetInt("toggleads", 0) == 0) ? true : false;
+                var isAnalyticsConsentAllowed = (PlayerPrefs.GetInt("toggleanalytics", 0) == 0) ? true : false;
+                var isAdConsentAllowed = (PlayerPrefs.GetInt("toggleads", 0) == 0) ? true : false;
 
-                if (!isRAnalyticsConsentAllowed || !isRAdConsentAllowed)
+                if (!isAnalyticsConsentAllowed || !isAdConsentAllowed)
                 {
                     fixConsentAlertWindow.SetActive(true);
                     currentActiveWindow = fixConsentAlertWindow;
@@ -162,13 +162,13 @@ public class GDPRConsentManager : Singleton<GDPRConsentManager>
     /// </summary>
     public void OnConsentSettingAcceptButtonPressed()
     {
-        var isRAnalyticsConsentAllowed = (PlayerPrefs.GetInt("toggleanalytics", 0) == 0) ? true : false;
-        var isRAdConsentAllowed = (PlayerPrefs.GetInt("toggleads", 0) == 0) ? true : false;
+        var isAnalyticsConsentAllowed = (PlayerPrefs.GetInt("toggleanalytics", 0) == 0) ? true : false;
+        var isAdConsentAllowed = (PlayerPrefs.GetInt("toggleads", 0) == 0) ? true : false;
 
         if (currentActiveWindow != null)
             currentActiveWindow.SetActive(false);
 
-        if (!isRAnalyticsConsentAllowed || !isRAdConsentAllowed)
+        if (!isAnalyticsConsentAllowed || !isAdConsentAllowed)
         {
             consentAlertWindow.SetActive(true);
             currentActiveWindow = consentAlertWindow;
