@@ -30,7 +30,7 @@ public class AdController : Singleton<AdController>
     /// Filled only once InitAppLovinMax finds a network; until then every MAX call gets a null ad
     /// unit id.
     /// </summary>
-    private string bannerAdUnitId             ;
+    private string bannerAdUnitId;
     private string interstitialAdUnitId;
     private string rewardedAdUnitId;
 

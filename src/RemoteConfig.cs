@@ -91,8 +91,7 @@ public class RemoteConfig : MonoBehaviour
     /// </summary>
     void FetchAllKeys()
     {
-        IEnumerable<string> allKeysArray = FirebaseRemoteConfig.Keys;
-        foreach (string key in allKeysArray)
+        foreach (string key in FirebaseRemoteConfig.Keys)
         {
             allKeys.Add(key);
         }
