@@ -46,8 +46,8 @@ public class GDPRConsentManager : Singleton<GDPRConsentManager>
     public void EnablefixConsentAlertWindow()
     {
         // Stored toggles use 0 for allowed and 1 for denied, so a missing key means allowed.
-        var isAnalyticsConsentAllowed = (PlayerPrefs.GetInt("toggleanalytics", 0) == 0) ? true : false;
-        var isAdConsentAllowed = (PlayerPrefs.GetInt("toggleads", 0) == 0) ? true : false;
+        var isAnalyticsConsentAllowed = PlayerPrefs.GetInt("toggleanalytics", 0) == 0;
+        var isAdConsentAllowed = PlayerPrefs.GetInt("toggleads", 0) == 0;
 
         if (!isAnalyticsConsentAllowed || !isAdConsentAllowed)
         {
@@ -95,7 +95,7 @@ public class GDPRConsentManager : Singleton<GDPRConsentManager>
         }
         else
         {
-            hasConsentTaken = (PlayerPrefs.GetInt("hasConsentTaken", 0) == 0) ? false : true;
+            hasConsentTaken = PlayerPrefs.GetInt("hasConsentTaken", 0) != 0;
 
             if (!hasConsentTaken)
             {
@@ -103,8 +103,8 @@ public class GDPRConsentManager : Singleton<GDPRConsentManager>
             }
             else
             {
-                var isAnalyticsConsentAllowed = (PlayerPrefs.GetInt("toggleanalytics", 0) == 0) ? true : false;
-                var isAdConsentAllowed = (PlayerPrefs.GetInt("toggleads", 0) == 0) ? true : false;
+                var isAnalyticsConsentAllowed = PlayerPrefs.GetInt("toggleanalytics", 0) == 0;
+                var isAdConsentAllowed = PlayerPrefs.GetInt("toggleads", 0) == 0;
 
                 if (!isAnalyticsConsentAllowed || !isAdConsentAllowed)
                 {
@@ -162,8 +162,8 @@ public class GDPRConsentManager : Singleton<GDPRConsentManager>
     /// </summary>
     public void OnConsentSettingAcceptButtonPressed()
     {
-        var isAnalyticsConsentAllowed = (PlayerPrefs.GetInt("toggleanalytics", 0) == 0) ? true : false;
-        var isAdConsentAllowed = (PlayerPrefs.GetInt("toggleads", 0) == 0) ? true : false;
+        var isAnalyticsConsentAllowed = PlayerPrefs.GetInt("toggleanalytics", 0) == 0;
+        var isAdConsentAllowed = PlayerPrefs.GetInt("toggleads", 0) == 0;
 
         if (currentActiveWindow != null)
             currentActiveWindow.SetActive(false);

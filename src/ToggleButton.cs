@@ -15,7 +15,7 @@ public class ToggleButton : MonoBehaviour
     void OnEnable()
     {
         // A missing key reads as 0, so a new toggle starts on and writes 0 straight away.
-        isToggleOn = (PlayerPrefs.GetInt(prefName, 0) == 0) ? true : false;
+        isToggleOn = PlayerPrefs.GetInt(prefName, 0) == 0;
         InitChangeToggleState();
         if (btnToggle != null)
             btnToggle.onClick.AddListener(delegate
